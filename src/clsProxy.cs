@@ -164,9 +164,11 @@ namespace AllaNex.DRABETRO
             {
                 httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 // Reads with the system ANSI code page rather than the charset in the response
-                // headers; the reader and response are never disposed.
+                // headers; the response is closed so that its connection is free for the next
+                // request.
                 StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.Default);
                 reponsebody = streamReader.ReadToEnd().Trim();
+                httpWebResponse.Close();
             }
             catch (Exception exp)
             {
