@@ -78,7 +78,8 @@ namespace AllaNex.DRABETRO
 
             tsbStartEngine = new ToolStripButton("Start SMS Engine", null, new EventHandler(tsbStartEngine_Click)) { Name = "tsbStartEngine" };
             tsbStopEngine = new ToolStripButton("Stop SMS Engine", null, delegate { Globals.smsEngineON = false; }) { Name = "tsbStopEngine" };
-            tsEngine = new ToolStrip(tsbStartEngine, tsbStopEngine) { Name = "tsEngine" };
+            tsEngine = new ToolStrip { Name = "tsEngine" };
+            tsEngine.Items.AddRange(new ToolStripItem[] { tsbStartEngine, tsbStopEngine });
 
             dgvOutbox = NewGrid("dgvOutbox");
             btnResubmit = new Button { Name = "btnResubmit", Text = "Resubmit selected", AutoSize = true };

@@ -87,6 +87,19 @@ namespace AllaNex.DRABETRO.Tests
             {
                 owner.Show();
             }
+            object item = Get<object>(form, name);
+            if (item is ToolStripItem)
+            {
+                return Run(((ToolStripItem)item).PerformClick);
+            }
+            return Run(((Button)item).PerformClick);
+        }
+
+        /// <summary>
+        /// Runs the action and returns the text of each message box it showed, closing each.
+        /// </summary>
+        public static List<string> Run(Action action)
+        {
             List<string> shown = new List<string>();
             Timer closer = new Timer { Interval = 50 };
             closer.Tick += delegate
@@ -98,15 +111,7 @@ namespace AllaNex.DRABETRO.Tests
                 }
             };
             closer.Start();
-            object item = Get<object>(form, name);
-            if (item is ToolStripItem)
-            {
-                ((ToolStripItem)item).PerformClick();
-            }
-            else
-            {
-                ((Button)item).PerformClick();
-            }
+            action();
             closer.Stop();
             closer.Dispose();
             return shown;

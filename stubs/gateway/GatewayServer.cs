@@ -91,41 +91,57 @@ namespace AllaNex.Gateway
         }
 
         /// <summary>
-        /// One request a connection: a proxy request line names the whole URL; without the proxy
-        /// credentials the answer is 407.
+        /// A proxy request line names the whole URL. Without the proxy credentials the answer is
+        /// 407 and the connection stays open a while for the retry; any other answer closes it.
         /// </summary>
         private void Serve(TcpClient client)
         {
-            using (client)
+            client.ReceiveTimeout = 2000;
+            try
             {
-                NetworkStream stream = client.GetStream();
-                StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-                string[] request = (reader.ReadLine() ?? "").Split(' ');
-                string credentials = null;
-                string line;
-                while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                using (client)
                 {
-                    if (line.StartsWith("Proxy-Authorization:", StringComparison.OrdinalIgnoreCase))
+                    NetworkStream stream = client.GetStream();
+                    StreamReader reader = new StreamReader(stream, Encoding.ASCII);
+                    string status = "407";
+                    while (status.StartsWith("407"))
                     {
-                        credentials = line.Substring(20).Trim();
+                        string requestLine = reader.ReadLine();
+                        if (requestLine == null)
+                        {
+                            return;
+                        }
+                        string[] request = requestLine.Split(' ');
+                        string credentials = null;
+                        string line;
+                        while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                        {
+                            if (line.StartsWith("Proxy-Authorization:", StringComparison.OrdinalIgnoreCase))
+                            {
+                                credentials = line.Substring(20).Trim();
+                            }
+                        }
+                        status = "200 OK\r\nConnection: close";
+                        string body = "";
+                        Uri uri;
+                        if (credentials != "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxyUser + ":" + ProxyPassword)))
+                        {
+                            status = "407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"gateway\"";
+                        }
+                        else if (request.Length < 2 || !Uri.TryCreate(request[1], UriKind.Absolute, out uri) || (body = Answer(uri)) == null)
+                        {
+                            status = "404 Not Found\r\nConnection: close";
+                            body = "";
+                        }
+                        byte[] data = Encoding.UTF8.GetBytes(body);
+                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " + data.Length + "\r\n\r\n");
+                        stream.Write(head, 0, head.Length);
+                        stream.Write(data, 0, data.Length);
                     }
                 }
-                string status = "200 OK";
-                string body = "";
-                Uri uri;
-                if (credentials != "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(ProxyUser + ":" + ProxyPassword)))
-                {
-                    status = "407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"gateway\"";
-                }
-                else if (request.Length < 2 || !Uri.TryCreate(request[1], UriKind.Absolute, out uri) || (body = Answer(uri)) == null)
-                {
-                    status = "404 Not Found";
-                    body = "";
-                }
-                byte[] data = Encoding.UTF8.GetBytes(body);
-                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: " + data.Length + "\r\nConnection: close\r\n\r\n");
-                stream.Write(head, 0, head.Length);
-                stream.Write(data, 0, data.Length);
+            }
+            catch (IOException)
+            {
             }
         }
 
