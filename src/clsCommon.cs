@@ -622,6 +622,10 @@ namespace AllaNex.DRABETRO
                                                                  out errorMsg);
                                     Globals.ShouldRefreshOutBox = true;
                                 }
+                                else
+                                {
+                                    Globals.ShouldRefreshSentItems = true;
+                                }
                             }
                             else
                             {

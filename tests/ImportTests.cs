@@ -13,7 +13,7 @@ namespace AllaNex.DRABETRO.Tests
         {
             frmImportFile form = new frmImportFile();
             form.Show();
-            Ui.Text(form, "txtFilePath", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", path));
+            Ui.Text(form, "txtFilePath", ProgramFixture.Data(path));
             Ui.Get<CheckBox>(form, "chkHeader").Checked = headings;
             Assert.Empty(Ui.Click(form, "btnLoad"));
             return form;

@@ -60,6 +60,19 @@ namespace AllaNex.DRABETRO.Tests
         }
 
         [Fact]
+        public void ClosingTheLoginWindowEndsTheProgram()
+        {
+            Globals.startUpForm = new frmStartup();
+            Globals.startUpForm.Show();
+            frmLogin login = new frmLogin();
+            login.Show();
+
+            login.Close();
+
+            Assert.True(Globals.startUpForm.IsDisposed);
+        }
+
+        [Fact]
         public void ForgotPasswordShowsTheGatewayReply()
         {
             frmforgotPwd form = new frmforgotPwd();

@@ -30,10 +30,18 @@ namespace AllaNex.DRABETRO.Tests
             Globals.dttbl = null;
             Globals.smsEngineON = false;
             Properties.Settings.Default.Reset();
-            Gateway = new GatewayServer(0, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "accounts.txt"));
+            Gateway = new GatewayServer(0, Data("accounts.txt"));
             Gateway.Start();
             SaveProxy(GatewayServer.ProxyPassword);
             Program.DRABETROMainForm = new DRABETROMain();
+        }
+
+        /// <summary>
+        /// A file of tests/data, copied beside the test assembly.
+        /// </summary>
+        public static string Data(string file)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(ProgramFixture).Assembly.Location), "data", file);
         }
 
         public void SaveProxy(string password)
@@ -61,6 +69,7 @@ namespace AllaNex.DRABETRO.Tests
         {
             Globals.smsEngineON = false;
             Gateway.Stop();
+            Program.DRABETROMainForm.Dispose();
         }
     }
 

@@ -48,7 +48,7 @@ namespace System.Data.OleDb
             Database.Open();
             if (create)
             {
-                string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ALLANEX.sql"));
+                string schema = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(OleDbConnection).Assembly.Location), "ALLANEX.sql"));
                 using (SqliteCommand cmd = new SqliteCommand(schema, Database))
                 {
                     cmd.ExecuteNonQuery();
