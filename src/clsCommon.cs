@@ -559,9 +559,8 @@ namespace AllaNex.DRABETRO
                     //Status Update
                     if (MobileToSend.Length > 15)
                     {
-                        // The text starts at index 1, so the first character is skipped and 15
-                        // characters are shown.
-                        Globals.OutboxSendMobile = "Sending to " + MobileToSend.Substring(1, 15) + "....";
+                        // Only the first 15 characters are shown.
+                        Globals.OutboxSendMobile = "Sending to " + MobileToSend.Substring(0, 15) + "....";
                     }
                     else
                     {

@@ -43,9 +43,9 @@ namespace AllaNex.DRABETRO
             lblRejected = new Label { Name = "lblRejected", Location = new Point(20, 130), Size = new Size(440, 15), ForeColor = Color.DarkRed };
             lblSenderID = new Label { Name = "lblSenderID", Text = "Sender ID", Location = new Point(20, 153), AutoSize = true };
             cmbSenderID = new ComboBox { Name = "cmbSenderID", Location = new Point(100, 150), Size = new Size(120, 21), DropDownStyle = ComboBoxStyle.DropDownList };
-            rdoText = new RadioButton { Name = "rdoText", Text = "Text", Location = new Point(240, 150), AutoSize = true, Checked = true };
-            rdoFlash = new RadioButton { Name = "rdoFlash", Text = "Flash", Location = new Point(310, 150), AutoSize = true };
-            rdoUnicode = new RadioButton { Name = "rdoUnicode", Text = "Unicode", Location = new Point(380, 150), AutoSize = true };
+            rdoText = new RadioButton { Name = "rdoText", Text = "Text", Location = new Point(240, 150), Size = new Size(60, 20), Checked = true };
+            rdoFlash = new RadioButton { Name = "rdoFlash", Text = "Flash", Location = new Point(305, 150), Size = new Size(60, 20) };
+            rdoUnicode = new RadioButton { Name = "rdoUnicode", Text = "Unicode", Location = new Point(370, 150), Size = new Size(90, 20) };
             lblMessage = new Label { Name = "lblMessage", Text = "Message", Location = new Point(20, 180), AutoSize = true };
             txtMessage = new TextBox { Name = "txtMessage", Location = new Point(20, 200), Size = new Size(440, 90), Multiline = true, ScrollBars = ScrollBars.Vertical };
             chkSchedule = new CheckBox { Name = "chkSchedule", Text = "Schedule for", Location = new Point(20, 302), AutoSize = true };

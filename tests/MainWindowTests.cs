@@ -57,6 +57,7 @@ namespace AllaNex.DRABETRO.Tests
             Ui.Click(main, "tsbStartEngine");
             Ui.WaitFor(() => Outbox().Length == 0);
             Ui.Click(main, "tsbStopEngine");
+            Assert.Equal("Sending to 919811100001,91....", Globals.OutboxSendMobile);
 
             DataRow sent = Assert.Single(DbUtility.getSentItemDataTable("demo").Rows.Cast<DataRow>());
             Assert.Equal("100", sent["StatusCode"]);
