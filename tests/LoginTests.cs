@@ -60,12 +60,13 @@ namespace AllaNex.DRABETRO.Tests
         }
 
         [Fact]
-        public void ClosingTheLoginWindowEndsTheProgram()
+        public void StartupShowsTheLoginWindowWhoseClosingEndsTheProgram()
         {
+            frmLogin login = new frmLogin();
+            Globals.LoginForm = login;
             Globals.startUpForm = new frmStartup();
             Globals.startUpForm.Show();
-            frmLogin login = new frmLogin();
-            login.Show();
+            Ui.WaitFor(() => login.Visible && !Globals.startUpForm.Visible);
 
             login.Close();
 
