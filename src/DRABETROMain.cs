@@ -61,17 +61,17 @@ namespace AllaNex.DRABETRO
         private void InitializeComponent()
         {
             components = new Container();
-            mnuSendSMS = new ToolStripMenuItem("Send SMS...", null, delegate { Globals.SendBulkSMS = new frmSendBulkSMS(); Globals.SendBulkSMS.ShowDialog(this); }) { Name = "mnuSendSMS" };
-            mnuImportFile = new ToolStripMenuItem("Import File...", null, delegate { Globals.AddCategory = new frmImportFile(); Globals.AddCategory.ShowDialog(this); }) { Name = "mnuImportFile" };
+            mnuSendSMS = new ToolStripMenuItem("Send SMS...", null, delegate { using (Globals.SendBulkSMS = new frmSendBulkSMS()) Globals.SendBulkSMS.ShowDialog(this); }) { Name = "mnuSendSMS" };
+            mnuImportFile = new ToolStripMenuItem("Import File...", null, delegate { using (Globals.AddCategory = new frmImportFile()) Globals.AddCategory.ShowDialog(this); }) { Name = "mnuImportFile" };
             mnuExit = new ToolStripMenuItem("Exit", null, delegate { Close(); }) { Name = "mnuExit" };
             mnuFile = new ToolStripMenuItem("File", null, new ToolStripItem[] { mnuSendSMS, mnuImportFile, mnuExit }) { Name = "mnuFile" };
             mnuCredits = new ToolStripMenuItem("Check Credits", null, delegate { MessageBox.Show("Credits: " + clsCommon.getCredits(), "AllaNex"); }) { Name = "mnuCredits" };
             mnuSyncSenderIDs = new ToolStripMenuItem("Sync Sender IDs", null, new EventHandler(mnuSyncSenderIDs_Click)) { Name = "mnuSyncSenderIDs" };
-            mnuSettings = new ToolStripMenuItem("Settings...", null, delegate { Globals.SettingsForm = new FormSettings(); Globals.SettingsForm.ShowDialog(this); }) { Name = "mnuSettings" };
-            mnuProxy = new ToolStripMenuItem("Proxy Settings...", null, delegate { Globals.ProxyForm = new frmProxy(); Globals.ProxyForm.ShowDialog(this); }) { Name = "mnuProxy" };
-            mnuChangePassword = new ToolStripMenuItem("Change Password...", null, delegate { Globals.changePasswordForm = new frmChangePassword(); Globals.changePasswordForm.ShowDialog(this); }) { Name = "mnuChangePassword" };
+            mnuSettings = new ToolStripMenuItem("Settings...", null, delegate { using (Globals.SettingsForm = new FormSettings()) Globals.SettingsForm.ShowDialog(this); }) { Name = "mnuSettings" };
+            mnuProxy = new ToolStripMenuItem("Proxy Settings...", null, delegate { using (Globals.ProxyForm = new frmProxy()) Globals.ProxyForm.ShowDialog(this); }) { Name = "mnuProxy" };
+            mnuChangePassword = new ToolStripMenuItem("Change Password...", null, delegate { using (Globals.changePasswordForm = new frmChangePassword()) Globals.changePasswordForm.ShowDialog(this); }) { Name = "mnuChangePassword" };
             mnuTools = new ToolStripMenuItem("Tools", null, new ToolStripItem[] { mnuCredits, mnuSyncSenderIDs, mnuSettings, mnuProxy, mnuChangePassword }) { Name = "mnuTools" };
-            mnuAbout = new ToolStripMenuItem("About...", null, delegate { Globals.aboutForm = new AboutBox(); Globals.aboutForm.ShowDialog(this); }) { Name = "mnuAbout" };
+            mnuAbout = new ToolStripMenuItem("About...", null, delegate { using (Globals.aboutForm = new AboutBox()) Globals.aboutForm.ShowDialog(this); }) { Name = "mnuAbout" };
             mnuHelp = new ToolStripMenuItem("Help", null, new ToolStripItem[] { mnuAbout }) { Name = "mnuHelp" };
             mnuMain = new MenuStrip { Name = "mnuMain" };
             mnuMain.Items.AddRange(new ToolStripItem[] { mnuFile, mnuTools, mnuHelp });

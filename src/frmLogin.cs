@@ -40,18 +40,18 @@ namespace AllaNex.DRABETRO
             btnCancel.Click += delegate { Close(); };
             lnkProxy.LinkClicked += delegate
             {
-                Globals.ProxyForm = new frmProxy();
-                Globals.ProxyForm.ShowDialog(this);
+                using (Globals.ProxyForm = new frmProxy())
+                    Globals.ProxyForm.ShowDialog(this);
             };
             lnkForgotPassword.LinkClicked += delegate
             {
-                Globals.ForgotPassword = new frmforgotPwd();
-                Globals.ForgotPassword.ShowDialog(this);
+                using (Globals.ForgotPassword = new frmforgotPwd())
+                    Globals.ForgotPassword.ShowDialog(this);
             };
             lnkRegister.LinkClicked += delegate
             {
-                Globals.RegistrationForm = new frmRegistration();
-                Globals.RegistrationForm.ShowDialog(this);
+                using (Globals.RegistrationForm = new frmRegistration())
+                    Globals.RegistrationForm.ShowDialog(this);
             };
             Controls.AddRange(new Control[] { lblLoginName, txtLoginName, lblPassword, txtPassword, btnLogin, btnCancel, lnkProxy, lnkForgotPassword, lnkRegister });
             Name = "frmLogin";

@@ -90,8 +90,8 @@ namespace AllaNex.DRABETRO
 
         private void btnImport_Click(object sender, EventArgs e)
         {
-            Globals.AddCategory = new frmImportFile();
-            Globals.AddCategory.ShowDialog(this);
+            using (Globals.AddCategory = new frmImportFile())
+                Globals.AddCategory.ShowDialog(this);
             ShowImported();
         }
 

@@ -143,6 +143,27 @@ namespace AllaNex.DRABETRO.Tests
         }
 
         [Fact]
+        public void DialogsOpenedFromTheMenusAreDisposedWhenClosed()
+        {
+            LoginAs("demo", "demo123");
+            foreach (string item in new[] { "mnuSendSMS", "mnuImportFile", "mnuSettings", "mnuProxy", "mnuChangePassword", "mnuAbout" })
+            {
+                Form dialog = null;
+                Timer closer = new Timer { Interval = 50 };
+                closer.Tick += delegate
+                {
+                    dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal) ?? dialog;
+                    dialog?.Close();
+                };
+                closer.Start();
+                Ui.Click(main, item);
+                closer.Stop();
+                closer.Dispose();
+                Assert.True(dialog.IsDisposed, item);
+            }
+        }
+
+        [Fact]
         public void ClosingTheMainWindowStopsTheEngineAndEndsTheProgram()
         {
             Globals.startUpForm = new frmStartup();
