@@ -178,7 +178,14 @@ namespace System.Data.OleDb
                 string sheet = Regex.Match(CommandText, @"\[(.*)\$\]").Groups[1].Value;
                 return Connection.Workbook.Tables[sheet].CreateDataReader();
             }
-            return ToSqlite().ExecuteReader();
+            // The rows are read at once so that the command is disposed here: SQLite keeps the file
+            // open after Close while a command is left undisposed.
+            using (SqliteCommand cmd = ToSqlite())
+            {
+                DataTable rows = new DataTable();
+                rows.Load(cmd.ExecuteReader());
+                return rows.CreateDataReader();
+            }
         }
 
         /// <summary>
