@@ -457,24 +457,35 @@ namespace AllaNex.DRABETRO
         }
 
         /// <summary>
-        /// Encrypts the whole input in one call with PKCS#1 v1.5 padding, so input longer than the
-        /// key allows throws and null is returned.
+        /// Encrypts the input with PKCS#1 v1.5 padding in blocks as long as the key allows, one
+        /// cipher block each; input that fits one block gives a single cipher block.
         /// </summary>
         private static Stream EncryptRSA(Stream input)
         {
             Stream output = new MemoryStream();
             try
             {
-                RSACryptoServiceProvider eProvider =
-                    new RSACryptoServiceProvider();
-                eProvider.FromXmlString(
-                    Keys.RSA);
-                // The read starts at the current position, so the caller must rewind the stream
-                // first.
-                Byte[] data = new Byte[input.Length];
-                input.Read(data, 0, (int)input.Length);
-                Byte[] encryptedData = eProvider.Encrypt(data, false);
-                output.Write(encryptedData, 0, encryptedData.Length);
+                using (RSACryptoServiceProvider eProvider =
+                    new RSACryptoServiceProvider())
+                {
+                    eProvider.FromXmlString(
+                        Keys.RSA);
+                    // The read starts at the current position, so the caller must rewind the stream
+                    // first.
+                    Byte[] data = new Byte[input.Length];
+                    input.Read(data, 0, (int)input.Length);
+                    // The padding takes 11 bytes of each block.
+                    int blockSize = eProvider.KeySize / 8 - 11;
+                    int offset = 0;
+                    do
+                    {
+                        Byte[] block = new Byte[Math.Min(blockSize, data.Length - offset)];
+                        Array.Copy(data, offset, block, 0, block.Length);
+                        Byte[] encryptedData = eProvider.Encrypt(block, false);
+                        output.Write(encryptedData, 0, encryptedData.Length);
+                        offset += blockSize;
+                    } while (offset < data.Length);
+                }
             }
             catch
             {
@@ -492,15 +503,25 @@ namespace AllaNex.DRABETRO
                 // the imported key replaces the container's own.
                 cspp.Flags = CspProviderFlags.UseMachineKeyStore;
 
-                RSACryptoServiceProvider dProvider = new RSACryptoServiceProvider(cspp);
-                dProvider.FromXmlString(
-                    Keys.RSA);
-                Byte[] data = new Byte[input.Length];
-                input.Read(data, 0, (int)input.Length);
-                // Needs the private part of the key in Keys.RSA; with only the public part this
-                // throws and null is returned.
-                Byte[] decryptedData = dProvider.Decrypt(data, false);
-                output.Write(decryptedData, 0, decryptedData.Length);                
+                using (RSACryptoServiceProvider dProvider = new RSACryptoServiceProvider(cspp))
+                {
+                    dProvider.FromXmlString(
+                        Keys.RSA);
+                    Byte[] data = new Byte[input.Length];
+                    input.Read(data, 0, (int)input.Length);
+                    // Each cipher block is as long as the key. Needs the private part of the key
+                    // in Keys.RSA; with only the public part this throws and null is returned.
+                    int blockSize = dProvider.KeySize / 8;
+                    int offset = 0;
+                    do
+                    {
+                        Byte[] block = new Byte[Math.Min(blockSize, data.Length - offset)];
+                        Array.Copy(data, offset, block, 0, block.Length);
+                        Byte[] decryptedData = dProvider.Decrypt(block, false);
+                        output.Write(decryptedData, 0, decryptedData.Length);
+                        offset += blockSize;
+                    } while (offset < data.Length);
+                }
             }
             catch
             {

@@ -24,6 +24,11 @@ namespace AllaNex.DRABETRO.Tests
             try
             {
                 Assert.Contains("407", clsCommon.getCredits());
+
+                // Longer than one RSA block once serialized.
+                string longPassword = new string('p', 300);
+                program.SaveProxy(longPassword);
+                Assert.Equal(longPassword, Encryption.Decrypt(Properties.Settings.Default.proxyPassword, typeof(string)));
             }
             finally
             {
