@@ -48,9 +48,10 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static int insertSenderID(string senderIDs, string userid)
         {
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = new OleDbConnection(Globals.conStr);
+                conn = new OleDbConnection(Globals.conStr);
                 conn.Open();
                 // The delete runs before any insert and there is no transaction, so a failure
                 // partway leaves the user with only the rows inserted so far.
@@ -99,12 +100,18 @@ namespace AllaNex.DRABETRO
 
                     }
                 }
-                conn.Close();
                 return 0;
             }
             catch (Exception)
             {
                 return 1;
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 
@@ -122,10 +129,13 @@ namespace AllaNex.DRABETRO
                 OleDbCommand cmd = new OleDbCommand("select senderid,defaultflg from SMS15_SENDERID where userid='" + EscapeSql(userid) + "'", conn);
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
                 adapter.Fill(ds, "SMS15_SENDERID");
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
 
             return ds;
@@ -286,10 +296,13 @@ namespace AllaNex.DRABETRO
                 OleDbCommand cmd = new OleDbCommand("select routeURL from SMS25_SMSROUTS where userid='" + EscapeSql(userid) + "' and defaultflg=1", conn);
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
                 adapter.Fill(ds, "SMS25_SMSROUTS");
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
 
             // A failed query leaves the DataSet with no tables, so Tables[0] here throws to the
@@ -318,10 +331,13 @@ namespace AllaNex.DRABETRO
                 OleDbCommand cmd = new OleDbCommand("select routeURL,defaultflg from SMS25_SMSROUTS where userid='" + EscapeSql(userid) + "'", conn);
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
                 adapter.Fill(ds, "SMS25_SMSROUTS");
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
             return ds;
         }
@@ -341,10 +357,13 @@ namespace AllaNex.DRABETRO
                 OleDbCommand cmd = new OleDbCommand("select msgcount from SMS30_BULKMSGCOUNT where userid='" + EscapeSql(userid) + "'", conn);
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
                 adapter.Fill(ds, "SMS25_SMSROUTS");
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
 
             try
@@ -375,15 +394,15 @@ namespace AllaNex.DRABETRO
         /// <param name="userid">User's userid.</param>
         public static int deleteSentItemsAll(string userid, out string errorMsg)
         {
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = new OleDbConnection(Globals.conStr);
+                conn = new OleDbConnection(Globals.conStr);
                 conn.Open();
                 // A null userid throws here and is reported through errorMsg.
                 string strSQL = "delete * from  SMS05_SENTMSGS where userid='" + userid.Replace("'", "''") + "'";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -391,6 +410,13 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 
@@ -400,14 +426,14 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static int deleteOutBOXAll(string userid, out string errorMsg)
         {
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = new OleDbConnection(Globals.conStr);
+                conn = new OleDbConnection(Globals.conStr);
                 conn.Open();
                 string strSQL = "delete * from  SMS10_QUEDMSGS where userid='" + userid.Replace("'", "''") + "'";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -415,6 +441,13 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 
@@ -531,16 +564,16 @@ namespace AllaNex.DRABETRO
         public static int insertOutbox(string smsType, string Msg, string strMob, string sid, string uid, string pwd,
             string sched, string scheddt, string schedtime, long msgCnt, out string errorMsg)
         {
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = new OleDbConnection(Globals.conStr);
+                conn = new OleDbConnection(Globals.conStr);
                 conn.Open();
                 // uid, sid, strMob and Msg use Replace directly and throw on null, while the other
                 // fields fall back to an empty literal.
                 string strSQL = "Insert into SMS10_QUEDMSGS(userid,msgfrom,msgto,msgtosend,SCHEDSMS,scheddt,schedtime,msgtype,MSGCOUNT) values('" + uid.Replace("'", "''") + "','" + sid.Replace("'", "''") + "','" + strMob.Replace("'", "''") + "','" + Msg.Replace("'", "''") + "','" + EscapeSql(sched) + "','" + EscapeSql(scheddt) + "','" + EscapeSql(schedtime) + "','" + EscapeSql(smsType) + "'," + msgCnt + ")";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -548,6 +581,13 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                if (conn != null)
+                {
+                    conn.Close();
+                }
             }
         }
 
@@ -564,10 +604,13 @@ namespace AllaNex.DRABETRO
 
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
                 adapter.Fill(ds, "SMS10_QUEDMSGS");
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
             return ds;
         }
@@ -598,10 +641,13 @@ namespace AllaNex.DRABETRO
                 }
                 catch
                 { }
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
             return cnt;
 
@@ -628,10 +674,13 @@ namespace AllaNex.DRABETRO
                 }
                 catch
                 { }
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
             return cnt;
 
@@ -659,10 +708,13 @@ namespace AllaNex.DRABETRO
                 }
                 catch
                 { }
-                conn.Close();
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                conn.Close();
             }
             return cnt;
 
@@ -730,7 +782,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "Insert into SMS05_SENTMSGS(userid,msgfrom,msgto,msgtosend,SCHEDSMS,scheddt,schedtime,msgtype,MSGSTATUS,DELIVERYSTATUS,MsgReportIds) values('" + uid.Replace("'", "''") + "','" + sid.Replace("'", "''") + "','" + strMob.Replace("'", "''") + "','" + Msg.Replace("'", "''") + "','" + EscapeSql(sched) + "','" + EscapeSql(scheddt) + "','" + EscapeSql(schedtime) + "','" + EscapeSql(smsType) + "','" + EscapeSql(MsgStatus) + "','" + deliverystatus.Replace("'", "''") + "','" + EscapeSql(deliveryreportIds) + "')";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -738,6 +789,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -752,7 +807,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "delete * from SMS10_QUEDMSGS where MSGID =" + ToNumberList(Msgid);
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -760,6 +814,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         public static int DeleteOutBoxMsgs(string Msgids, out string errorMsg)
@@ -773,7 +831,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "delete * from SMS10_QUEDMSGS where MSGID in (" + ToNumberList(Msgids) + ")";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -781,6 +838,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         public static int DeleteSentMsgs(string Msgids, out string errorMsg)
@@ -792,7 +853,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "delete * from SMS05_SENTMSGS where MSGID in (" + ToNumberList(Msgids) + ")";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -800,6 +860,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -815,7 +879,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "update SMS10_QUEDMSGS set MSGStatus='" + EscapeSql(statuscode) + "',ErrorDetails='" + errorMessage.Replace("'", "''") + "' where MSGID=" + ToNumberList(Msgid);
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -823,6 +886,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -838,7 +905,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "update SMS10_QUEDMSGS set MSGStatus='" + EscapeSql(statuscode) + "' where MSGID in (" + ToNumberList(Msgids) + ")";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -846,6 +912,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -892,7 +962,6 @@ namespace AllaNex.DRABETRO
                 string strSQL = "update SMS30_BULKMSGCOUNT set msgcount=" + ToNumberList(msgCount) + " where userid='" + EscapeSql(userid) + "'";
                 OleDbCommand cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -900,6 +969,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -921,7 +994,6 @@ namespace AllaNex.DRABETRO
                 strSQL = "update SMS25_SMSROUTS set defaultflg=0 where userid='" + EscapeSql(userid) + "' and routeURL <> '" + EscapeSql(uri) + "'";
                 cmd = new OleDbCommand(strSQL, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
                 errorMsg = "";
                 return 0;
             }
@@ -929,6 +1001,10 @@ namespace AllaNex.DRABETRO
             {
                 errorMsg = exp.Message;
                 return 1;
+            }
+            finally
+            {
+                conn.Close();
             }
         }
 
@@ -1120,11 +1196,14 @@ namespace AllaNex.DRABETRO
             {
                 OleDbCommand cmd = new OleDbCommand(sql, conn);
                 cmd.ExecuteNonQuery();
-                conn.Close();
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                conn.Close();
             }
             return true;
         }
@@ -1152,11 +1231,14 @@ namespace AllaNex.DRABETRO
                     }
                 }
                 ds.Clear();
-                conn.Close();
             }
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                conn.Close();
             }
 
             return false;

@@ -1,4 +1,8 @@
 using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Mono.Unix.Native;
 using Xunit;
 
 namespace AllaNex.DRABETRO.Tests
@@ -18,6 +22,29 @@ namespace AllaNex.DRABETRO.Tests
             Assert.Equal(3L, outbox.Rows[0]["MessageCount"]);
             Assert.Equal("919876543210,919876543220,919876543230", outbox.Rows[0]["MessageTo"]);
             Assert.Equal("Text", outbox.Rows[0]["MessageType"]);
+        }
+
+        [Fact]
+        public void CheckingForARecordLeavesTheDatabaseClosed()
+        {
+            string errorMsg;
+            DbUtility.insertOutbox("0", "Hi", "919876543210", "ALLANX", "checker", "pwd", "0", "", "", 1, out errorMsg);
+            int open = OpenDatabaseFiles();
+
+            Assert.True(DbUtility.chkRecordExist("select MSGID from SMS10_QUEDMSGS where userid='checker'"));
+            Assert.Equal(open, OpenDatabaseFiles());
+        }
+
+        /// <summary>
+        /// How many of this process's open files are a database of the program.
+        /// </summary>
+        private static int OpenDatabaseFiles()
+        {
+            return Directory.GetFiles("/proc/self/fd").Count(fd =>
+            {
+                StringBuilder target = new StringBuilder(4096);
+                return Syscall.readlink(fd, target) > 0 && target.ToString().EndsWith("ALLANEX.MDB");
+            });
         }
 
         [Fact]
