@@ -43,12 +43,13 @@ namespace AllaNex.DRABETRO
 
         /// <summary>
         /// Replaces every sender ID of the user: all old rows are deleted first, then one row is
-        /// inserted per comma-separated item. Returns 0 on success, 1 if opening or the delete
-        /// fails.
+        /// inserted per comma-separated item; an item without all three parts is skipped. Returns 0
+        /// on success, 1 if opening, the delete or an insert fails.
         /// </summary>
         public static int insertSenderID(string senderIDs, string userid)
         {
             OleDbConnection conn = null;
+            int result = 0;
             try
             {
                 conn = new OleDbConnection(Globals.conStr);
@@ -81,7 +82,9 @@ namespace AllaNex.DRABETRO
                         }
                     }
                     catch
-                    { }
+                    {
+                        continue;
+                    }
 
                     try
                     {
@@ -97,10 +100,10 @@ namespace AllaNex.DRABETRO
                     }
                     catch (Exception)
                     {
-
+                        result = 1;
                     }
                 }
-                return 0;
+                return result;
             }
             catch (Exception)
             {

@@ -42,8 +42,8 @@ namespace AllaNex.DRABETRO
             return strContent;
         }
         /// <summary>
-        /// Returns true only when the reply starts with "01" or "00"; in that case the raw reply is
-        /// handed to DbUtility.insertSenderID for parsing.
+        /// Returns true only when the reply starts with "01" or "00" and DbUtility.insertSenderID,
+        /// which parses the raw reply, stores it.
         /// </summary>
         public static bool syncSenderIDs()
         {
@@ -60,8 +60,7 @@ namespace AllaNex.DRABETRO
                 // turns into false.
                 if (strResp.Substring(0, 2).ToString() == "01" || strResp.Substring(0, 2).ToString() == "00")
                 {
-                    DbUtility.insertSenderID(strResp, strUid);
-                    return true;
+                    return DbUtility.insertSenderID(strResp, strUid) == 0;
                 }
                 return false;
             }
