@@ -163,16 +163,30 @@ namespace AllaNex.DRABETRO
             try
             {
                 httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                // Reads with the system ANSI code page rather than the charset in the response
-                // headers; the response is closed so that its connection is free for the next
-                // request.
-                StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.Default);
-                reponsebody = streamReader.ReadToEnd().Trim();
-                httpWebResponse.Close();
+                // The gateway's replies are UTF-8.
+                using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8))
+                {
+                    reponsebody = streamReader.ReadToEnd().Trim();
+                }
             }
             catch (Exception exp)
             {
                 reponsebody = exp.Message.ToString();
+                // A failing request may still carry a response, which holds its connection too.
+                WebException webException = exp as WebException;
+                if (webException != null && webException.Response != null)
+                {
+                    webException.Response.Close();
+                }
+            }
+            finally
+            {
+                // The response is closed on every path so that its connection is free for the next
+                // request.
+                if (httpWebResponse != null)
+                {
+                    httpWebResponse.Close();
+                }
             }
             return reponsebody;
         }
