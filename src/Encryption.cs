@@ -124,7 +124,7 @@ namespace AllaNex.DRABETRO
         {
             return Decrypt(value, valuetype, DefaultEncryptionType, false, DefaultCryptoProvider);
         }
-        public static object Decrypt(string value, Type valuetype, EncryptionType enctype)
+        public static object Decrypt(object value, Type valuetype, EncryptionType enctype)
         {
             return Decrypt(value, valuetype, enctype, false, DefaultCryptoProvider);
         }
@@ -132,7 +132,7 @@ namespace AllaNex.DRABETRO
         {
             return Decrypt(value, valuetype, DefaultEncryptionType, false, provider);
         }
-        public static object Decrypt(string value, Type valuetype, EncryptionType enctype, CryptoProvider provider)
+        public static object Decrypt(object value, Type valuetype, EncryptionType enctype, CryptoProvider provider)
         {
             return Decrypt(value, valuetype, enctype, false, provider);
         }
@@ -140,7 +140,7 @@ namespace AllaNex.DRABETRO
         {
             return Decrypt(value, valuetype, DefaultEncryptionType, usexml, DefaultCryptoProvider);
         }
-        public static object Decrypt(string value, Type valuetype, EncryptionType enctype, bool usexml)
+        public static object Decrypt(object value, Type valuetype, EncryptionType enctype, bool usexml)
         {
             return Decrypt(value, valuetype, enctype, usexml, DefaultCryptoProvider);
         }
@@ -152,7 +152,7 @@ namespace AllaNex.DRABETRO
         /// XmlWriter has no case here and falls through to the string form, so a value must be
         /// passed in the form its enctype expects or null comes back.
         /// </summary>
-        public static object Decrypt(string value, Type valuetype, EncryptionType enctype, bool usexml, CryptoProvider provider)
+        public static object Decrypt(object value, Type valuetype, EncryptionType enctype, bool usexml, CryptoProvider provider)
         {
             object ret = null;
             try
@@ -341,6 +341,9 @@ namespace AllaNex.DRABETRO
             object ret = null;
             try
             {
+                // Encrypt hands its stream back positioned at the end, and DecryptRSA reads from
+                // the current position.
+                ((Stream)value).Position = 0;
                 switch (provider)
                 {
                     case CryptoProvider.RSA:
@@ -418,7 +421,7 @@ namespace AllaNex.DRABETRO
         }
         private static object DecryptFromXmlNode(object value, Type valuetype, bool usexml, CryptoProvider provider)
         {
-            if (typeof(XmlNode) != value.GetType())
+            if (!value.GetType().IsSubclassOf(typeof(XmlNode)))
             {
                 return null;
             }
@@ -426,9 +429,7 @@ namespace AllaNex.DRABETRO
             try
             {
                 XmlDocument xdoc = new XmlDocument();
-                // The imported node is neither kept nor decrypted, so this path always returns
-                // null.
-                xdoc.ImportNode((XmlNode)value, true);
+                ret = DecryptFromString(xdoc.ImportNode((XmlNode)value, true).InnerText, valuetype, usexml, provider);
             }
             catch
             {
@@ -446,8 +447,7 @@ namespace AllaNex.DRABETRO
             try
             {
                 XmlDocument xdoc = new XmlDocument();
-                // The node read is neither kept nor decrypted, so this path always returns null.
-                xdoc.ReadNode((XmlReader)value);
+                ret = DecryptFromString(xdoc.ReadNode((XmlReader)value).InnerText, valuetype, usexml, provider);
             }
             catch
             {

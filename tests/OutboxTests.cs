@@ -2,6 +2,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using Mono.Unix.Native;
 using Xunit;
 
@@ -54,6 +55,17 @@ namespace AllaNex.DRABETRO.Tests
 
             Assert.NotNull(cipher);
             Assert.Equal("s3cret pass", Encryption.Decrypt(cipher, typeof(string)));
+        }
+
+        [Fact]
+        public void EachEncryptedFormDecryptsBack()
+        {
+            XmlDocument document = (XmlDocument)Encryption.Encrypt("s3cret", Encryption.EncryptionType.XmlDocument);
+
+            Assert.Equal("s3cret", Encryption.Decrypt(Encryption.Encrypt("s3cret", Encryption.EncryptionType.Stream), typeof(string), Encryption.EncryptionType.Stream));
+            Assert.Equal("s3cret", Encryption.Decrypt(document, typeof(string), Encryption.EncryptionType.XmlDocument));
+            Assert.Equal("s3cret", Encryption.Decrypt(document.DocumentElement, typeof(string), Encryption.EncryptionType.XmlNode));
+            Assert.Equal("s3cret", Encryption.Decrypt(new XmlNodeReader(document), typeof(string), Encryption.EncryptionType.XmlReader));
         }
     }
 }
