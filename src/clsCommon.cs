@@ -131,8 +131,8 @@ namespace AllaNex.DRABETRO
         public static bool validateMobile(string strMobile, out string formatedMobNumber)
         {
             formatedMobNumber = strMobile.Replace(Environment.NewLine, "");
-            formatedMobNumber = formatedMobNumber.Replace(@"/r", "");
-            formatedMobNumber = formatedMobNumber.Replace(@"/n", "");
+            formatedMobNumber = formatedMobNumber.Replace("\r", "");
+            formatedMobNumber = formatedMobNumber.Replace("\n", "");
             // Only the last 12 characters are kept before cleaning. Any extra leading characters
             // are dropped here, before chkMobile sees them.
             formatedMobNumber = Strings.Right(formatedMobNumber, 12);
