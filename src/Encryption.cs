@@ -475,16 +475,7 @@ namespace AllaNex.DRABETRO
                     Byte[] data = new Byte[input.Length];
                     input.Read(data, 0, (int)input.Length);
                     // The padding takes 11 bytes of each block.
-                    int blockSize = eProvider.KeySize / 8 - 11;
-                    int offset = 0;
-                    do
-                    {
-                        Byte[] block = new Byte[Math.Min(blockSize, data.Length - offset)];
-                        Array.Copy(data, offset, block, 0, block.Length);
-                        Byte[] encryptedData = eProvider.Encrypt(block, false);
-                        output.Write(encryptedData, 0, encryptedData.Length);
-                        offset += blockSize;
-                    } while (offset < data.Length);
+                    TransformBlocks(data, eProvider.KeySize / 8 - 11, block => eProvider.Encrypt(block, false), output);
                 }
             }
             catch
@@ -492,6 +483,22 @@ namespace AllaNex.DRABETRO
                 output = null;
             }
             return output;
+        }
+        /// <summary>
+        /// Runs the data through transform in blocks of at most blockSize bytes and writes each
+        /// result to output; empty data still makes one empty block.
+        /// </summary>
+        private static void TransformBlocks(Byte[] data, int blockSize, Func<Byte[], Byte[]> transform, Stream output)
+        {
+            int offset = 0;
+            do
+            {
+                Byte[] block = new Byte[Math.Min(blockSize, data.Length - offset)];
+                Array.Copy(data, offset, block, 0, block.Length);
+                Byte[] result = transform(block);
+                output.Write(result, 0, result.Length);
+                offset += blockSize;
+            } while (offset < data.Length);
         }
         private static Stream DecryptRSA(Stream input)
         {
@@ -511,16 +518,7 @@ namespace AllaNex.DRABETRO
                     input.Read(data, 0, (int)input.Length);
                     // Each cipher block is as long as the key. Needs the private part of the key
                     // in Keys.RSA; with only the public part this throws and null is returned.
-                    int blockSize = dProvider.KeySize / 8;
-                    int offset = 0;
-                    do
-                    {
-                        Byte[] block = new Byte[Math.Min(blockSize, data.Length - offset)];
-                        Array.Copy(data, offset, block, 0, block.Length);
-                        Byte[] decryptedData = dProvider.Decrypt(block, false);
-                        output.Write(decryptedData, 0, decryptedData.Length);
-                        offset += blockSize;
-                    } while (offset < data.Length);
+                    TransformBlocks(data, dProvider.KeySize / 8, block => dProvider.Decrypt(block, false), output);
                 }
             }
             catch
