@@ -65,7 +65,7 @@ namespace AllaNex.DRABETRO
         {
             // Substring throws for a null reply or one shorter than two characters; nothing here
             // catches it.
-            if (responsemsg.Substring(0, 2).ToString() == "01")
+            if (responsemsg.Substring(0, 2) == "01")
             {
                 // A reply of exactly two or three characters throws here, and one of exactly four
                 // stores an empty string.
@@ -77,7 +77,7 @@ namespace AllaNex.DRABETRO
             {
                 // On failure the whole reply becomes the error message and the stored validity is
                 // left unchanged.
-                errMsg = responsemsg.ToString();
+                errMsg = responsemsg;
                 return false;
             }
         }
@@ -90,47 +90,47 @@ namespace AllaNex.DRABETRO
 
             // Each branch reads the same first two characters again, so a reply shorter than two
             // characters throws on this first check.
-            if (responsemsg.Substring(0, 2).ToString() == "01")
+            if (responsemsg.Substring(0, 2) == "01")
             {
                 Properties.Settings.Default.LoginType = "01";
                 Properties.Settings.Default.LoginTypeString = responsemsg.Substring(4);
                 Properties.Settings.Default.Save();
                 return true;
             }
-            else if (responsemsg.Substring(0, 2).ToString() == "02")
+            else if (responsemsg.Substring(0, 2) == "02")
             {
                 Properties.Settings.Default.LoginType = "02";
                 Properties.Settings.Default.LoginTypeString = responsemsg.Substring(4);
                 Properties.Settings.Default.Save();
                 return true;
             }
-            else if (responsemsg.Substring(0, 2).ToString() == "03")
+            else if (responsemsg.Substring(0, 2) == "03")
             {
                 Properties.Settings.Default.LoginType = "03";
                 Properties.Settings.Default.LoginTypeString = responsemsg.Substring(4);
                 Properties.Settings.Default.Save();
                 return true;
             }
-            else if (responsemsg.Substring(0, 2).ToString() == "04")
+            else if (responsemsg.Substring(0, 2) == "04")
             {
                 // Known error codes leave errMsg untouched, so callers must check errnum to tell
                 // these apart from other failures.
                 errnum = "04";
                 return false;
             }
-            else if (responsemsg.Substring(0, 2).ToString() == "99")
+            else if (responsemsg.Substring(0, 2) == "99")
             {
                 errnum = "99";
                 return false;
             }
-            else if (responsemsg.Substring(0, 2).ToString() == "88")
+            else if (responsemsg.Substring(0, 2) == "88")
             {
                 errnum = "88";
                 return false;
             }
             else
             {
-                errMsg = responsemsg.ToString();
+                errMsg = responsemsg;
                 return false;
             }
         }
@@ -155,7 +155,7 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static string GetWebResource(Uri uri, ProxyConfiguration proxy)
         {
-            string reponsebody = "";
+            string responseBody = "";
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
             httpWebRequest.UserAgent = "AllaNex";
             httpWebRequest.Proxy = clsProxy.GetWebProxy(proxy);
@@ -166,12 +166,12 @@ namespace AllaNex.DRABETRO
                 // The gateway's replies are UTF-8.
                 using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream(), Encoding.UTF8))
                 {
-                    reponsebody = streamReader.ReadToEnd().Trim();
+                    responseBody = streamReader.ReadToEnd().Trim();
                 }
             }
             catch (Exception exp)
             {
-                reponsebody = exp.Message.ToString();
+                responseBody = exp.Message;
                 // A failing request may still carry a response, which holds its connection too.
                 WebException webException = exp as WebException;
                 if (webException != null && webException.Response != null)
@@ -188,7 +188,7 @@ namespace AllaNex.DRABETRO
                     httpWebResponse.Close();
                 }
             }
-            return reponsebody;
+            return responseBody;
         }
     }
 }
