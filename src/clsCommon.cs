@@ -58,7 +58,7 @@ namespace AllaNex.DRABETRO
                 string strResp = clsCommon.getURI(strRequest);
                 // A reply shorter than two characters makes Substring throw, which the catch below
                 // turns into false.
-                if (strResp.Substring(0, 2).ToString() == "01" || strResp.Substring(0, 2).ToString() == "00")
+                if (strResp.Substring(0, 2) == "01" || strResp.Substring(0, 2) == "00")
                 {
                     return DbUtility.insertSenderID(strResp, strUid) == 0;
                 }
@@ -99,20 +99,18 @@ namespace AllaNex.DRABETRO
         public static string ConvertToUnicode(string strMsg)
         {
             byte[] ByteArray = System.Text.Encoding.Unicode.GetBytes(strMsg);
-            string HexCode = "";
-            for (int i = 0; i <= ((int)(ByteArray.Length - 1)); i++)
+            for (int i = 0; i <= ByteArray.Length - 1; i++)
             {
                 // UTF-16 always yields an even byte count, so i + 1 never goes past the end when i
                 // is even.
                 if (i % 2 == 0)
                 {
-                    int iTempCode = ByteArray[i];
+                    byte tempCode = ByteArray[i];
                     ByteArray[i] = ByteArray[i + 1];
-                    ByteArray[i + 1] = System.Convert.ToByte(iTempCode);
+                    ByteArray[i + 1] = tempCode;
                 }
             }
-            HexCode = ByteArrayToString(ByteArray);
-            return HexCode;
+            return ByteArrayToString(ByteArray);
         }
         private static string ByteArrayToString(byte[] ba)
         {
@@ -141,11 +139,11 @@ namespace AllaNex.DRABETRO
             formatedMobNumber = chkMobile(formatedMobNumber);
             if (Information.IsNumeric(formatedMobNumber))
             {
-                if (Strings.Len(formatedMobNumber).ToString() == "12" && Strings.Left(formatedMobNumber, 2).ToString() == "91")
+                if (Strings.Len(formatedMobNumber) == 12 && Strings.Left(formatedMobNumber, 2) == "91")
                 {
                     return true;
                 }
-                else if (Strings.Len(formatedMobNumber).ToString() == "10")
+                else if (Strings.Len(formatedMobNumber) == 10)
                 {
                     formatedMobNumber = "91" + formatedMobNumber;
                     return true;
@@ -157,27 +155,27 @@ namespace AllaNex.DRABETRO
         /// Reduces input to its last 10 digits, or "" when fewer than 10 digits remain. Null or
         /// empty input returns "".
         /// </summary>
-        public static string chkMobile(string strarrMobile)
+        public static string chkMobile(string strMobile)
         {
-            if (strarrMobile != null && strarrMobile != "")
+            if (strMobile != null && strMobile != "")
             {
                 // Only text before the first comma is kept, and only when that comma is after the
                 // first character. A leading comma leaves the string whole, and its digits are
                 // then gathered by the non-numeric branch.
-                if ((Strings.InStr(1, strarrMobile, ",", CompareMethod.Text) > 1))
+                if ((Strings.InStr(1, strMobile, ",", CompareMethod.Text) > 1))
                 {
-                    strarrMobile = Strings.Mid(strarrMobile, 1, Strings.InStr(1, strarrMobile, ",", CompareMethod.Text) - 1);
+                    strMobile = Strings.Mid(strMobile, 1, Strings.InStr(1, strMobile, ",", CompareMethod.Text) - 1);
                 }
-                strarrMobile = strarrMobile.Trim();
-                if (Information.IsNumeric(strarrMobile))
+                strMobile = strMobile.Trim();
+                if (Information.IsNumeric(strMobile))
                 {
-                    if (Strings.Len(strarrMobile) > 10)
+                    if (Strings.Len(strMobile) > 10)
                     {
-                        return Strings.Right(strarrMobile, 10);
+                        return Strings.Right(strMobile, 10);
                     }
-                    else if ((Strings.Len(strarrMobile) == 10))
+                    else if ((Strings.Len(strMobile) == 10))
                     {
-                        return strarrMobile;
+                        return strMobile;
                     }
                     else
                     {
@@ -189,12 +187,12 @@ namespace AllaNex.DRABETRO
                     // Drops every non-digit character, one at a time. For example, "+91
                     // 98765-43210" gives "919876543210", and then the last 10 digits,
                     // "9876543210".
-                    strarrMobile = strarrMobile.Replace(" ", "");
+                    strMobile = strMobile.Replace(" ", "");
                     string number = "";
                     string cn_chk_non_numeric = null;
-                    for (var i = 1; i <= strarrMobile.Length; i++)
+                    for (var i = 1; i <= strMobile.Length; i++)
                     {
-                        cn_chk_non_numeric = Strings.Mid(strarrMobile, i, 1);
+                        cn_chk_non_numeric = Strings.Mid(strMobile, i, 1);
 
                         if (Information.IsNumeric(cn_chk_non_numeric))
                         {
@@ -284,14 +282,9 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static string splitMobileNumbersfromDatatable(out string[] strMobileToSendarr)
         {
-            var col = Globals.mobileColumn;
             var onlymobile = extractMobileFromdatatable();
 
-            string[] strMob = null;
-
-            strMob = Regex.Split(onlymobile, ",");
-
-            strMobileToSendarr = strMob;
+            strMobileToSendarr = Regex.Split(onlymobile, ",");
             return "";
         }
         private static string extractMobileFromdatatable()
@@ -323,7 +316,6 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static string sendMsgToOutBox(string[] strMobileToSendarr, string smsType, string Msg, string sid, string uid, string pwd, string sched, string scheddt, string schedtime, Boolean displayProgressbar)
         {
-            string nowDt = System.Uri.EscapeUriString(DateTime.Now.ToString("dd/MM/YYYY HH:mm:ss tt"));
             int iSplitNumberCount = Globals.MaxSMSCount;
             bool blnError = false;
             string errormsg = "";
@@ -584,10 +576,10 @@ namespace AllaNex.DRABETRO
                     {
                         // Assumes a gateway reply of at least 3 characters. Codes "100" and "101"
                         // count as accepted, and the message text is read from index 5 onward.
-                        String resStatus = strContent.Substring(0, 3).ToString().Trim();
+                        String resStatus = strContent.Substring(0, 3).Trim();
                         if (resStatus == "100" || resStatus == "101")
                         {
-                            var resMsg = strContent.Substring(5).ToString();
+                            var resMsg = strContent.Substring(5);
                             // The gateway message ID is whatever follows the "MsgID#" marker. When
                             // the marker is absent, the ID is stored as empty.
                             string[] strContentArray = Regex.Split(resMsg, "MsgID#");
@@ -637,7 +629,7 @@ namespace AllaNex.DRABETRO
                         else
                         {
                             sendtodbStatus = "F";
-                            sendtodbStatusMsg = strContent.Substring(5).ToString();
+                            sendtodbStatusMsg = strContent.Substring(5);
                             DbUtility.intUpdateQueuedMsg(smqueueID, sendtodbStatus, sendtodbStatusMsg,
                                                          out errorMsg);
                             // Code 103 stops the whole run after marking this row as failed, and
