@@ -69,16 +69,16 @@ namespace AllaNex.DRABETRO
                     string senderid = "";
                     try
                     {
-                        string[] nums = Regex.Split(senderids[i], ":");
-                        defaultFlag = nums[0];
-                        isApproved = nums[1];
+                        string[] fields = Regex.Split(senderids[i], ":");
+                        defaultFlag = fields[0];
+                        isApproved = fields[1];
                         // Sender IDs are cut to at most 6 characters after trimming.
-                        if (nums[2].Trim().Length <= 6)
+                        if (fields[2].Trim().Length <= 6)
                         {
-                            senderid = nums[2].Trim();
+                            senderid = fields[2].Trim();
                         }
                         else {
-                            senderid = nums[2].Trim().Substring(0, 6);
+                            senderid = fields[2].Trim().Substring(0, 6);
                         }
                     }
                     catch
@@ -175,7 +175,7 @@ namespace AllaNex.DRABETRO
         /// </summary>
         public static string[] getDataSheetNames(string conStr)
         {
-            string[] sheetName = new string[1];
+            string[] sheetNames = new string[1];
             using (OleDbConnection conn = new OleDbConnection(conStr))
             {
                 using (OleDbCommand cmd = new OleDbCommand())
@@ -187,20 +187,20 @@ namespace AllaNex.DRABETRO
                     {
                         if (i == 0)
                         {
-                            sheetName[i] = dt.Rows[i]["TABLE_NAME"].ToString();
+                            sheetNames[i] = dt.Rows[i]["TABLE_NAME"].ToString();
                         }
                         else {
                             // The array grows by one per row, so it ends with exactly one entry
                             // per schema row.
-                            Array.Resize<string>(ref sheetName, i + 1);
-                            sheetName[sheetName.Length - 1] = dt.Rows[i]["TABLE_NAME"].ToString();
+                            Array.Resize<string>(ref sheetNames, i + 1);
+                            sheetNames[sheetNames.Length - 1] = dt.Rows[i]["TABLE_NAME"].ToString();
                         }
-                        sheetName[i] = dt.Rows[i]["TABLE_NAME"].ToString();
+                        sheetNames[i] = dt.Rows[i]["TABLE_NAME"].ToString();
                     }
                     conn.Close();
                 }
             }
-            return sheetName;
+            return sheetNames;
         }
 
         /// <summary>
@@ -278,8 +278,7 @@ namespace AllaNex.DRABETRO
             }
             catch (Exception)
             {
-                DataTable dtt = new DataTable();
-                return dtt;
+                return new DataTable();
             }
 
         }
@@ -359,7 +358,7 @@ namespace AllaNex.DRABETRO
             {
                 OleDbCommand cmd = new OleDbCommand("select msgcount from SMS30_BULKMSGCOUNT where userid='" + EscapeSql(userid) + "'", conn);
                 OleDbDataAdapter adapter = new OleDbDataAdapter(cmd);
-                adapter.Fill(ds, "SMS25_SMSROUTS");
+                adapter.Fill(ds, "SMS30_BULKMSGCOUNT");
             }
             catch (Exception)
             {
@@ -758,7 +757,7 @@ namespace AllaNex.DRABETRO
         }
 
         /// <summary>
-        /// This method i nserts entry into sent message table
+        /// This method inserts an entry into sent message table
         /// </summary>
         /// <param name="smsType">SMS Type-Text,Unicode,Flash</param>
         /// <param name="Msg">Message</param>
@@ -1082,7 +1081,7 @@ namespace AllaNex.DRABETRO
         }
 
         /// <summary>
-        /// Create a DataTable from a TestFieldParser.
+        /// Create a DataTable from a TextFieldParser.
         /// </summary>
         /// <param name="textFieldParser">The TextFieldParser object.</param>
         /// <returns>A DataTable.</returns>
@@ -1211,7 +1210,7 @@ namespace AllaNex.DRABETRO
             return true;
         }
         /// <summary>
-        /// This method returns true if the record exists otherwiser false
+        /// This method returns true if the record exists, otherwise false
         /// </summary>
         /// <param name="sql">Database queries</param>
         /// <returns>True/False</returns>
