@@ -188,13 +188,11 @@ namespace AllaNex.DRABETRO
 
         private static bool CanEncrypt(object value, bool usexml)
         {
-            bool ret = true;
-            return ret;
+            return true;
         }
         private static bool CanDecrypt(object value, Type valuetype, bool usexml)
         {
-            bool ret = true;
-            return ret;
+            return true;
         }
         private static Stream EncryptToStream(object value, bool usexml, CryptoProvider provider)
         {
@@ -241,12 +239,12 @@ namespace AllaNex.DRABETRO
                     stream.Position = 0;
                     stream.Read(data, 0, data.Length);
                     // Holds one decimal string per byte of the stream.
-                    string[] formatter = new string[stream.Length];
+                    string[] byteTexts = new string[stream.Length];
                     for (int i = 0; i < stream.Length; i++)
                     {
-                        formatter[i] = Convert.ToInt32(data[i]).ToString();
+                        byteTexts[i] = data[i].ToString();
                     }
-                    ret = String.Join("-", formatter);
+                    ret = String.Join("-", byteTexts);
                 }
                 else
                 {
@@ -386,11 +384,11 @@ namespace AllaNex.DRABETRO
                 Stream stream = new MemoryStream();
                 // Reverses EncryptToString; a part that is not a number from 0 to 255 throws and
                 // the result is null.
-                string[] xtmp = ((string)value).Split(new char[] { '-' });
-                Byte[] data = new Byte[xtmp.Length];
+                string[] byteTexts = ((string)value).Split(new char[] { '-' });
+                Byte[] data = new Byte[byteTexts.Length];
                 for (int i = 0; i < data.Length; i++)
                 {
-                    data[i] = Convert.ToByte(xtmp[i], 10);
+                    data[i] = Convert.ToByte(byteTexts[i], 10);
                 }
                 stream.Write(data, 0, data.Length);
                 stream.Position = 0;
